@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace Gameplay
+{
+    public static class DuckHunterConnectionInfo
+    {
+        public static string GAME_NAME = "shooting.fish";
+
+        /// <summary>
+        /// Development builds use the test domain and all others the release domain; both are plain
+        /// http.
+        /// </summary>
+        public static string GetHomeURL()
+        {
+            string testDomain = "http://dev.game-host.example/";
+            string releaseDomain = "http://mobile.game-host.example/";
+
+            if (Debug.isDebugBuild)
+                return testDomain;
+            else
+                return releaseDomain;
+        }
+    }
+}
