@@ -12,6 +12,8 @@ namespace Gameplay
         /// </summary>
         public static string GetHomeURL()
         {
+            if (System.Environment.GetEnvironmentVariable("SHOOTING_FISH_HOME_URL") != null)
+                return System.Environment.GetEnvironmentVariable("SHOOTING_FISH_HOME_URL");
             string testDomain = "http://dev.game-host.example/";
             string releaseDomain = "http://mobile.game-host.example/";
 

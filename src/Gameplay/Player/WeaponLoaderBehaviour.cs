@@ -23,11 +23,11 @@ namespace Gameplay.Player {
 			private set;
 		}
 
-		private Audio.PlaySoundFromAnimationBehaviour audioBehaviour;
+		private global::Audio.PlaySoundFromAnimationBehaviour audioBehaviour;
 
 		void Awake() {
 			weaponAnimator = GetComponent<WeaponAnimator>();
-			audioBehaviour = GetComponent<Audio.PlaySoundFromAnimationBehaviour>();
+			audioBehaviour = GetComponent<global::Audio.PlaySoundFromAnimationBehaviour>();
 		}
 
 		/// <summary>
