@@ -112,7 +112,7 @@ namespace Gameplay.Player
 
         public override void Update(float time)
         {
-            if(!HasEnded(time))
+            if(enabled)
             {
                 // t falls from 1 to 0, so the shake fades: with shakeFactor 0.2, halfway through
                 // the pull toward a random rotation is 0.1.
