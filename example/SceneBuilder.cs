@@ -133,7 +133,7 @@ namespace ShootingFish.Example
             scene.camera = cameraObject.AddComponent<Camera>();
             cameraObject.AddComponent<Animator>();
             var modifiers = cameraObject.AddComponent<CameraModifiersBehaviour>();
-            modifiers.tapRotateModifier = new LerpCameraModifier { power = 0.5f, duration = 0.3f };
+            modifiers.tapRotateModifier = new LerpCameraModifier { alwaysEnabled = true, power = 0.5f, duration = 0.3f };
             modifiers.tapScreenShakeModifier = new ShakeCameraModifier { power = 0.5f, duration = 0.2f, shakeFactor = 0.05f };
             modifiers.holdScreenShakeModifier = new ShakeCameraModifier { power = 0.3f, duration = 0.2f, shakeFactor = 0.02f };
             modifiers.randomRotationModifier = new LerpCameraModifier { alwaysEnabled = true, power = 0.02f, duration = 3f };
@@ -254,6 +254,7 @@ namespace ShootingFish.Example
             title.startButton = Btn("startButton");
             title.seeOtherGamesButton = Btn("seeOtherGamesButton");
             title.debugAdsButton = Btn("debugAdsButton");
+            title.debugAdsButton.gameObject.SetActive(false);
             title.viewAlbumButton = Btn("viewAlbumButton");
             title.leaderboardsButton = Btn("leaderboardsButton");
 

@@ -83,7 +83,7 @@ namespace UnityEngine
             set
             {
                 sharedMaterial = value;
-                instanced = true;
+                instanced = false;
             }
         }
     }
