@@ -398,6 +398,12 @@ namespace ShootingFish.Tests
             Assert.True(scene.player.cameraModifiers.tapScreenShakeModifier.enabled);
             host.Wait(0.4f);
             Assert.False(scene.player.cameraModifiers.tapScreenShakeModifier.enabled);
+            Input.SetTouches(new Touch { position = new Vector2(900, 500), phase = TouchPhase.Began });
+            host.Wait(Host.FrameSeconds);
+            Assert.False(scene.player.cameraModifiers.holdScreenShakeModifier.enabled);
+            Input.SetTouches(new Touch { position = new Vector2(900, 500), phase = TouchPhase.Stationary });
+            host.Wait(Host.FrameSeconds);
+            Assert.True(scene.player.cameraModifiers.holdScreenShakeModifier.enabled);
             Assert.True(Vector3.Angle(camera.forward, aim.direction) < before - 5f);
             Click("pauseButton");
             Click("returnToMenuButton");

@@ -71,6 +71,8 @@ namespace Gameplay.Player {
 					if (testResult != null) {
 						cameraModifiers.RotateTowardsHitPoint(testResult.fakeHitPoint);
 					}
+					// The hold shake, which nothing started, runs while a touch is held past its first frame.
+					if (!GameInput.get.started) cameraModifiers.holdScreenShakeModifier.StartShake();
 					// testResult may be null here when the ray misses the FakeWall layer, and
 					// ShowShootAnimations reads its fakeHitPoint.
 					if (GameInput.get.started && weaponController.currentWeaponBehaviour.TryToShoot()) {
