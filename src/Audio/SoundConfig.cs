@@ -30,15 +30,7 @@ namespace Audio
         /// </summary>
         public void CalculateVolumeFromDistanceLinear(Vector3 position, float maxDistance)
         {
-            Camera camera = Camera.main;
-            if (camera == null)
-            {
-                Debug.LogWarning("No main camera to measure the sound distance from");
-                hasDistanceFactor = false;
-                return;
-            }
-
-            float distance = Vector3.Distance(camera.transform.position, position);
+            float distance = Vector3.Distance(Camera.main.transform.position, position);
             distanceFactor = maxDistance > 0f ? Mathf.Clamp01(1f - distance / maxDistance) : 0f;
             hasDistanceFactor = true;
         }
@@ -48,16 +40,9 @@ namespace Audio
         /// </summary>
         public void CalculatePanStereoFromPosition(Vector3 position)
         {
-            Camera camera = Camera.main;
-            if (camera == null)
-            {
-                Debug.LogWarning("No main camera to pan the sound from");
-                pan = 0f;
-                return;
-            }
-
-            Vector3 direction = (position - camera.transform.position).normalized;
-            pan = Mathf.Clamp(Vector3.Dot(direction, camera.transform.right), -1f, 1f);
+            Transform camera = Camera.main.transform;
+            Vector3 direction = (position - camera.position).normalized;
+            pan = Vector3.Dot(direction, camera.right);
         }
     }
 }

@@ -13,14 +13,6 @@ namespace GameUI
         public float normalAlpha = 0.6f;
         public float darkerAlpha = 0.85f;
 
-        private void Awake()
-        {
-            if (image == null)
-            {
-                image = GetComponent<Image>();
-            }
-        }
-
         public void Show()
         {
             ShowWithAlpha(normalAlpha);
@@ -33,23 +25,11 @@ namespace GameUI
 
         public void Hide()
         {
-            if (image == null)
-            {
-                Debug.LogWarning("BlackBackgroundControllerBehaviour has no image to hide");
-                return;
-            }
-
             image.enabled = false;
         }
 
         private void ShowWithAlpha(float alpha)
         {
-            if (image == null)
-            {
-                Debug.LogWarning("BlackBackgroundControllerBehaviour has no image to show");
-                return;
-            }
-
             Color color = image.color;
             color.a = alpha;
             image.color = color;
