@@ -25,19 +25,7 @@ public class RealtimeDelayDelegator : MonoBehaviourSingleton<RealtimeDelayDelega
         float now = Time.realtimeSinceStartup;
 
         // Due actions are picked before any runs, so actions planned by them wait for a later frame.
-        List<PlannedAction> due = null;
-        foreach (PlannedAction planned in plannedActions)
-        {
-            if (planned.time <= now)
-            {
-                if (due == null)
-                    due = new List<PlannedAction>();
-                due.Add(planned);
-            }
-        }
-
-        if (due == null)
-            return;
+        List<PlannedAction> due = plannedActions.FindAll(planned => planned.time <= now);
 
         foreach (PlannedAction planned in due)
         {
