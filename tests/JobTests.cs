@@ -109,6 +109,12 @@ namespace ShootingFish.Tests
             Assert.Equal(1f, scene.State<GameplayStateBehaviour>().reloadBar.fillAmount);
             Assert.Equal("0", Text("pointsText"));
             WaitForFish();
+            var byLocation = (System.Collections.Generic.Dictionary<string, AnimalBehaviour[]>)typeof(AnimalLoaderBehaviour).GetField("animalsInLocation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AnimalLoaderBehaviour.get);
+            byLocation["Florida"] = byLocation["Florida"].Where(f => !(f is AngryAnimalBehaviour)).ToArray();
+            scene.angrySpawner.nextSpawningCurveInfo.curve = AnimationCurve.Linear(0, 5, 1, 5);
+            host.Wait(1f);
+            Assert.Empty(PlayerLoop.exceptions);
+            Assert.Empty(scene.angrySpawner.GetComponentsInChildren<AnimalBehaviour>());
 
             Click("pauseButton");
             Click("returnToMenuButton");
@@ -164,6 +170,8 @@ namespace ShootingFish.Tests
             for (int i = 0; i < 20 && !fish.GetComponent<Rigidbody>().isKinematic; i++) host.Wait(0.5f);
             Assert.True(fish.GetComponent<Rigidbody>().isKinematic);
             Assert.Equal(-9.5f, fish.transform.position.y, 2);
+            GameObject.Find("FakeWall").GetComponent<BoxCollider>().enabled = false;
+            ShootFish();
         }
 
         [Fact]
@@ -253,6 +261,14 @@ namespace ShootingFish.Tests
             Assert.Equal("Grouper", Text("fishName1"));
             Click("returnButton");
             Assert.Equal("Title Screen", State);
+            album.fishContainers = album.fishContainers.Take(5).ToArray();
+            Click("viewAlbumButton");
+            Click("nextPageButton");
+            Assert.Equal("Manta Ray", Text("fishName3"));
+            Click("nextPageButton");
+            Assert.Equal("", Text("fishName3"));
+            Click("expandButton3");
+            Assert.Null(Text("expandedFishName"));
         }
 
         [Fact]
@@ -427,6 +443,15 @@ namespace ShootingFish.Tests
             host.Wait(1f);
             Assert.True(scene.fishSpawner.enabled);
             Assert.False(scene.stampedeSpawner.enabled);
+            SpawnersControllerBehaviour.get.PlayStampedeFor(30f);
+            Click("pauseButton");
+            Click("returnToMenuButton");
+            Click("startButton");
+            Click("Florida");
+            Click("freeFishingButton");
+            SpawnersControllerBehaviour.get.PlayStampedeFor(2f);
+            Assert.False(scene.fishSpawner.enabled);
+            Assert.True(scene.stampedeSpawner.enabled);
         }
 
         [Fact]

@@ -187,6 +187,7 @@ namespace ShootingFish.Tests
             Near(3f, one.distance);
             Near(V(2.5f, 2, 3), one.GetPositionByDistance(1.5f));
             Near(V(1, 2, 3), one.GetPositionByDistance(-1f));
+            Near(V(4, 2, 3), one.GetPositionByDistance(5f));
             Near(V(2.5f, 2, 3), one.GetPositionByT(0.5f));
             Near(V(1, 2, 3), one.GetPositionByT(-1f));
             Near(V(4, 2, 3), one.GetPositionByT(1.5f));

@@ -205,11 +205,12 @@ namespace GameUI.States
 				int index = initial + i;
 
 				// Slots after the last fish are cleared by making the image and background fully
-				// transparent. The button and lockedPanel keep their previous state.
+				// transparent and dropping the expand listener. The lockedPanel keeps its previous state.
 				if(index >= allFishList.Count) {
 					container.fishName.text = string.Empty;
 					container.image.color = new Color(1, 1, 1, 0);
 					container.background.color = new Color(1, 1, 1, 0);
+					container.DisableButton();
 					continue;
 				}
 

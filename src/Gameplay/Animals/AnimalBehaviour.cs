@@ -40,11 +40,20 @@ namespace Gameplay.Animals
 
 		private SphereCollider hitBox;
 
+		private float baseScale;
+
+		private float baseMass;
+
+		private float baseRadius;
+
 		private void Awake ()
 		{
 			animator = GetComponentInChildren<Animator> ();
 			body = GetComponent<Rigidbody> ();
 			hitBox = GetComponent<SphereCollider> ();
+			baseScale = transform.localScale.x;
+			baseMass = body.mass;
+			baseRadius = hitBox.radius;
 		}
 
 		/// <summary>
@@ -69,21 +78,22 @@ namespace Gameplay.Animals
 			// Uniform offset in [-minusScale, +plusScale], e.g. 0.2 and 0.3 give -0.2..0.3.
 			float scale =
 				-minusScale + (Random.value * (minusScale + plusScale));
-			// Adds to the current scale, so a reused object keeps growing or shrinking from its
-			// previous size.
-			float finalScale = transform.localScale.x + scale;
+			// Adds to the scale the object woke with, so a reused object does not keep growing or
+			// shrinking from its previous size.
+			float finalScale = baseScale + scale;
 			transform.localScale = new Vector3 (finalScale, finalScale,
 					finalScale);
-			body.mass *= finalScale;
+			body.mass = baseMass * finalScale;
 			// Radius is divided by scale so the collider's world size stays roughly constant as
 			// the model scales.
-			hitBox.radius /= finalScale;
+			hitBox.radius = baseRadius / finalScale;
 			body.useGravity = false;
 			// Kinematic while alive: movement comes only from MovePosition along the path.
 			body.isKinematic = true;
 			body.velocity = Vector3.zero;
 			metersTraveled = 0f;
 			currentSpeed = speed;
+			isDead = false;
 			animator.enabled = true;
 			animator.speed = 1f;
 			enabled = true;

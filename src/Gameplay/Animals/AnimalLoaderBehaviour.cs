@@ -68,7 +68,8 @@ namespace Gameplay.Animals
 				animalsInLocation[currentLocationName].Length > 0) {
 				AnimalBehaviour fish =
 					LoadRandomFishOfType (animalType);
-				GameObject loaded = LoadPrefabFromResources (fish);
+				GameObject loaded = fish == null ? null :
+					LoadPrefabFromResources (fish);
 				if (loaded != null) {
 					return Instantiate (loaded);
 				}

@@ -64,6 +64,10 @@ namespace Gameplay.Animals
 			foreach (GameObject animal in deadAnimals) {
 				UnitySpawningExtensions.Despawn (animal);
 			}
+			// A despawned body may come back as a live animal, so nothing here may act on it again.
+			fallingAnimals.Clear ();
+			deadAnimals.Clear ();
+			StopAllCoroutines ();
 		}
 
 		private void Awake ()

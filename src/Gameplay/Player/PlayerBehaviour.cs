@@ -73,8 +73,8 @@ namespace Gameplay.Player {
 					}
 					// The hold shake, which nothing started, runs while a touch is held past its first frame.
 					if (!GameInput.get.started) cameraModifiers.holdScreenShakeModifier.StartShake();
-					// testResult may be null here when the ray misses the FakeWall layer, and
-					// ShowShootAnimations reads its fakeHitPoint.
+					// testResult may be null here when the ray misses the FakeWall layer;
+					// ShowShootAnimations then leaves the weapon's aim as it is.
 					if (GameInput.get.started && weaponController.currentWeaponBehaviour.TryToShoot()) {
 						ShowShootAnimations(testResult);
 						Shoot();
@@ -91,7 +91,8 @@ namespace Gameplay.Player {
 		private void ShowShootAnimations(ShootingController.WeaponTestResult result) {
 			cameraModifiers.ShotShake();
 			weaponController.weaponAnimator.ShootEffect();
-			weaponController.weaponAnimator.RotateTowards(result.fakeHitPoint);
+			if (result != null)
+				weaponController.weaponAnimator.RotateTowards(result.fakeHitPoint);
 		}
 
 		private void Shoot() {

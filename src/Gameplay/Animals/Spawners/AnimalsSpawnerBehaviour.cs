@@ -90,6 +90,9 @@ namespace Gameplay.Animals.Spawners
 			GameObject go = AnimalLoaderBehaviour.get
 				.LoadRandomFish (SpawningAnimalsType,
 					SessionInfo.currentLocation);
+			// No fish of this type, or its prefab failed to load: nothing spawns this time.
+			if (go == null)
+				return;
 			// Parented so RestartAndDespawnAnimals can find it among the children.
 			go.transform.SetParent (transform);
 			AnimalBehaviour behaviour = go.GetComponent<AnimalBehaviour> ();

@@ -35,6 +35,7 @@ namespace Gameplay.Animals.Spawners
             }
 
             AllSpawnersOff();
+            stampedeActive = false;
         }
 
         public void StartSpawning()

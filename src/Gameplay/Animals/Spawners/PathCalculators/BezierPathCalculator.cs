@@ -140,7 +140,7 @@ namespace Gameplay.Animals.Spawners.PathCalculators
 				}
 				if (distance > 0f) {
 					// last point
-					return pathPoints [pathPoints.Count - 2]
+					position = pathPoints [pathPoints.Count - 2]
 						.curveToNextPoint.GetPointAtTime (1f);
 				} else {
 					--currentPathPointIndex; // because of while loop
