@@ -145,9 +145,9 @@ namespace Gameplay {
 					return false;
 				}
 			} else {
-				// Ease-out uses the ease-in duration. For example, with ease-in 0.2, duration 1
-				// and ease-out 0.2, at time 0.9 the value is 1 - 0.1/0.2 = 0.5.
-				float easeLerpValue = 1f - (realTimePosition - easeOutStartTime) / info.realTimeEaseInDuration; // ease-out will take the same duration as ease-in!
+				// For example, with duration 1 and ease-out 0.2, at time 0.9 the value is
+				// 1 - 0.1/0.2 = 0.5.
+				float easeLerpValue = 1f - (realTimePosition - easeOutStartTime) / info.realTimeEaseOutDuration;
 
 				info.currentMultiplier = Mathf.Lerp(1f, info.multiplier, easeLerpValue);
 				info.currentReplacePower = easeLerpValue * info.replacePower;

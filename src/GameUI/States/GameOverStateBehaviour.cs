@@ -84,13 +84,16 @@ namespace GameUI.States
 			windowGameObject.SetActive(true);
 			windowAnimatorToShowOnStart.SetTrigger("Show");
 
-			// The ad is scheduled after the window's show animation. This callback does not check
-			// active.
+			// The ad is scheduled after the window's show animation; it is dropped if the state was
+			// left by then.
 			MonoBehaviourSingleton<RealtimeDelayDelegator>.get.Plan(0.5833333f, TryToShowAd);
 		}
 
 		private void TryToShowAd()
 		{
+			if(!active)
+				return;
+
 			HeyzapHelper.TryToShowAdOnState("game.over");
 		}
 

@@ -50,13 +50,16 @@ namespace GameUI.States
 
         private void ShowWindow()
         {
-            windowAnimatorToShowOnStart.SetTrigger("Show");
+            if (active)
+                windowAnimatorToShowOnStart.SetTrigger("Show");
             MonoBehaviourSingleton<RealtimeDelayDelegator>.get.Plan(0.6625f, ShowAd);
         }
 
         private void ShowAd()
         {
-            HeyzapHelper.TryToShowAdOnState("title.screen");
+            // Only the interstitial belongs to the title; the global banner shows even when it was left.
+            if (active)
+                HeyzapHelper.TryToShowAdOnState("title.screen");
 
             if (MonoBehaviourSingleton<DuckHunterModel>.get.HasToShowGlobalBanner())
             {

@@ -135,7 +135,7 @@ namespace Gameplay.Player
         public void Initialize()
         {
             // Set once here; Update never changes it.
-            currentRotation = baseRotation * Quaternion.AngleAxis(angle, baseRotation * Vector3.forward);
+            currentRotation = baseRotation * Quaternion.AngleAxis(angle, Vector3.forward);
         }
 
         public override void Update(float time)

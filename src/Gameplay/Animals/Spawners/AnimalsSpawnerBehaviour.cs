@@ -40,6 +40,7 @@ namespace Gameplay.Animals.Spawners
 			currentCurveStartTime = 0f;
 			currentCurveDuration = 1f;
 			currentCurveFactorAddition = 0f;
+			firstCurveRandomized = false;
 			foreach (Transform t in transform) {
 				UnitySpawningExtensions.Despawn (t.gameObject);
 			}
