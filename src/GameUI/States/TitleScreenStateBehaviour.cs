@@ -106,8 +106,12 @@ namespace GameUI.States
         {
             if (active)
             {
-                // The Android URL is opened on every platform.
+                // Each platform opens its own store's URL.
+#if UNITY_IOS
+                Application.OpenURL(seeOtherGamesURLiOS);
+#else
                 Application.OpenURL(seeOtherGamesURLAndroid);
+#endif
                 DuckHunterStats.get.SeeOtherGamesClicked();
             }
         }
