@@ -104,17 +104,17 @@ namespace GameUI.States
 
 		public override void StartState()
 		{
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.Show();
+			BlackBackgroundControllerBehaviour.get.Show();
 
 			windowAnimatorToShowOnStart.SetTrigger("Show");
 
 			allFishList = new List<AnimalBehaviour>();
 
-			foreach (var locationInfo in MonoBehaviourSingleton<Locations.LocationLoaderBehaviour>.get.locationsInfo)
+			foreach (var locationInfo in Locations.LocationLoaderBehaviour.get.locationsInfo)
 			{
 				// Each location's fish are sorted on their own, so within every location the
 				// specials come last before the next location begins.
-				allFishList.AddRange(Sort(MonoBehaviourSingleton<AnimalLoaderBehaviour>.get.GetFishList(locationInfo.name)));
+				allFishList.AddRange(Sort(AnimalLoaderBehaviour.get.GetFishList(locationInfo.name)));
 			}
 			// Angry animals are taken out after sorting, so they never get a slot and are left out
 			// of the page count.
@@ -138,7 +138,7 @@ namespace GameUI.States
 
 		public override void FinishState()
 		{
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.Hide();
+			BlackBackgroundControllerBehaviour.get.Hide();
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace GameUI.States
 			if (!active)
 				return;
 
-			MonoBehaviourSingleton<StateMachine>.get.ChangeStateTo(previousState);
+			StateMachine.get.ChangeStateTo(previousState);
 		}
 
 		private void OnClickNextPageButton()
@@ -238,7 +238,7 @@ namespace GameUI.States
 		}
 
 		private void SetFishContainer(FishContainerInfo container, AnimalBehaviour fish) {
-			Gameplay.AlbumManagerBehaviour.FishAlbumState state = MonoBehaviourSingleton<Gameplay.AlbumManagerBehaviour>.get.GetFishState(fish);
+			Gameplay.AlbumManagerBehaviour.FishAlbumState state = Gameplay.AlbumManagerBehaviour.get.GetFishState(fish);
 
 			container.SetFish (fish);
 			container.background.color = new Color (1, 1, 1, 1);
@@ -296,12 +296,12 @@ namespace GameUI.States
 					specialLocationName.gameObject.SetActive (false);
 					// The lookup uses the upper-cased label text, not fish.fishName, so
 					// GetFishLocation receives the name in capitals.
-					locationName.text = AddSpaces(MonoBehaviourSingleton<AnimalLoaderBehaviour>.get.GetFishLocation(fishName.text));
+					locationName.text = AddSpaces(AnimalLoaderBehaviour.get.GetFishLocation(fishName.text));
 				}
 				else {
 					specialLocationName.gameObject.SetActive (true);
 					locationName.gameObject.SetActive (false);
-					specialLocationName.text = AddSpaces(MonoBehaviourSingleton<AnimalLoaderBehaviour>.get.GetFishLocation(fishName.text));
+					specialLocationName.text = AddSpaces(AnimalLoaderBehaviour.get.GetFishLocation(fishName.text));
 				}
 
 				background.sprite = GetBackground(fish.isSpecial);

@@ -31,7 +31,7 @@ namespace GameUI.States
 			if(!active)
 				return;
 
-			MonoBehaviourSingleton<StateMachine>.get.ChangeStateTo("Choose Location");
+			StateMachine.get.ChangeStateTo("Choose Location");
 		}
 
 		private void OnClickFreeFishingButton()
@@ -43,10 +43,10 @@ namespace GameUI.States
 			// location loads in the callback.
 			Gameplay.SessionInfo.gameMode = Gameplay.SessionInfo.GameMode.CASUAL;
 
-			MonoBehaviourSingleton<StateMachine>.get.ChangeStateTo("Gameplay", () =>{
+			StateMachine.get.ChangeStateTo("Gameplay", () =>{
 				// The location is loaded inside the ChangeStateTo callback, which runs as part of
 				// the state change.
-				MonoBehaviourSingleton<Locations.LocationLoaderBehaviour>.get.LoadLocationAndInitialize(Gameplay.SessionInfo.currentLocation);
+				Locations.LocationLoaderBehaviour.get.LoadLocationAndInitialize(Gameplay.SessionInfo.currentLocation);
 			});
 		}
 
@@ -57,14 +57,14 @@ namespace GameUI.States
 
 			Gameplay.SessionInfo.gameMode = Gameplay.SessionInfo.GameMode.SURVIVE;
 
-			MonoBehaviourSingleton<StateMachine>.get.ChangeStateTo("Gameplay", () =>{
-				MonoBehaviourSingleton<Locations.LocationLoaderBehaviour>.get.LoadLocationAndInitialize(Gameplay.SessionInfo.currentLocation);
+			StateMachine.get.ChangeStateTo("Gameplay", () =>{
+				Locations.LocationLoaderBehaviour.get.LoadLocationAndInitialize(Gameplay.SessionInfo.currentLocation);
 			});
 		}
 
 		public override void StartState()
 		{
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.Show();
+			BlackBackgroundControllerBehaviour.get.Show();
 
 			windowAnimatorToShowOnStart.SetTrigger("Show");
 		}
@@ -75,7 +75,7 @@ namespace GameUI.States
 
 		public override void FinishState()
 		{
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.Hide();
+			BlackBackgroundControllerBehaviour.get.Hide();
 		}
 	}
 }

@@ -53,7 +53,7 @@ namespace GameUI.States
 
 			private void OnClickChooseLocationButton()
 			{
-				MonoBehaviourSingleton<StateMachine>.get.ChangeStateTo("Choose Game Mode", () =>{
+				StateMachine.get.ChangeStateTo("Choose Game Mode", () =>{
 					// The location is set in the callback, so the game mode screen reads the
 					// chosen currentLocation.
 					SessionInfo.currentLocation = locationName;
@@ -83,12 +83,12 @@ namespace GameUI.States
 			if(!active)
 				return;
 
-			MonoBehaviourSingleton<StateMachine>.get.ChangeStateTo("Title Screen");
+			StateMachine.get.ChangeStateTo("Title Screen");
 		}
 
 		public override void StartState()
 		{
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.Show();
+			BlackBackgroundControllerBehaviour.get.Show();
 			SetLocationButtons();
 
 			windowAnimatorToShowOnStart.SetTrigger("Show");
@@ -101,13 +101,13 @@ namespace GameUI.States
 
 		public override void FinishState()
 		{
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.Hide();
+			BlackBackgroundControllerBehaviour.get.Hide();
 		}
 
 		private void SetLocationButtons()
 		{
 			for(int i = 0; i < locations.Length; i++) {
-				var locationInfo = MonoBehaviourSingleton<Locations.LocationLoaderBehaviour>.get.GetLocationInfo (locations [i].locationName);
+				var locationInfo = Locations.LocationLoaderBehaviour.get.GetLocationInfo (locations [i].locationName);
 
 				string requirement;
 				bool unlocked = IsLocationUnlocked(locationInfo, out requirement);
@@ -117,7 +117,7 @@ namespace GameUI.States
 				// This counts only this location's fish, while the species unlock rule counts fish
 				// across all locations.
 				int playerTotalCountOfFishUnlocked = countUnlockedFish(locationInfo);
-				int totalCountOfFish = MonoBehaviourSingleton<AlbumManagerBehaviour>.get.CountAll(locationInfo.name);
+				int totalCountOfFish = AlbumManagerBehaviour.get.CountAll(locationInfo.name);
 
 				if(playerTotalCountOfFishUnlocked == totalCountOfFish) {
 					locations[i].allUnlockedStar.SetActive(true);
@@ -170,9 +170,9 @@ namespace GameUI.States
 		{
 			int count = 0;
 
-			foreach (var locationInfo in MonoBehaviourSingleton<Locations.LocationLoaderBehaviour>.get.locationsInfo)
+			foreach (var locationInfo in Locations.LocationLoaderBehaviour.get.locationsInfo)
 			{
-				count += MonoBehaviourSingleton<AlbumManagerBehaviour>.get.CountUnlocked(locationInfo.name);
+				count += AlbumManagerBehaviour.get.CountUnlocked(locationInfo.name);
 			}
 
 			return count;
@@ -180,16 +180,16 @@ namespace GameUI.States
 
 		private int countUnlockedFish(Locations.LocationLoaderBehaviour.LocationInfo info)
 		{
-			return MonoBehaviourSingleton<AlbumManagerBehaviour>.get.CountUnlocked(info.name);
+			return AlbumManagerBehaviour.get.CountUnlocked(info.name);
 		}
 
 		private int countAllFish()
 		{
 			int count = 0;
 
-			foreach (var locationInfo in MonoBehaviourSingleton<Locations.LocationLoaderBehaviour>.get.locationsInfo)
+			foreach (var locationInfo in Locations.LocationLoaderBehaviour.get.locationsInfo)
 			{
-				count += MonoBehaviourSingleton<AlbumManagerBehaviour>.get.CountAll(locationInfo.name);
+				count += AlbumManagerBehaviour.get.CountAll(locationInfo.name);
 			}
 
 			return count;

@@ -63,14 +63,14 @@ namespace GameUI.States
 			// even if the window later gets skipped.
 			ApplyScore();
 
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.Show();
+			BlackBackgroundControllerBehaviour.get.Show();
 			ShowSplash();
-			MonoBehaviourSingleton<Gameplay.Player.PlayerBehaviour>.get.cameraModifiers.DeathShake();
-			MonoBehaviourSingleton<Gameplay.Player.PlayerBehaviour>.get.cameraModifiers.StartDeathRotation();
+			Gameplay.Player.PlayerBehaviour.get.cameraModifiers.DeathShake();
+			Gameplay.Player.PlayerBehaviour.get.cameraModifiers.StartDeathRotation();
 			windowGameObject.SetActive(false);
 			// A realtime delay, so the timing does not depend on the game's time scale.
-			MonoBehaviourSingleton<RealtimeDelayDelegator>.get.Plan(splashDuration, HideSplashAndShowWindow);
-			MonoBehaviourSingleton<Audio.SoundsManagerBehaviour>.get.PlaySound(splashSoundConfig);
+			RealtimeDelayDelegator.get.Plan(splashDuration, HideSplashAndShowWindow);
+			Audio.SoundsManagerBehaviour.get.PlaySound(splashSoundConfig);
 		}
 
 		private void HideSplashAndShowWindow()
@@ -80,13 +80,13 @@ namespace GameUI.States
 				return;
 
 			HideSplash();
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.ShowDarker();
+			BlackBackgroundControllerBehaviour.get.ShowDarker();
 			windowGameObject.SetActive(true);
 			windowAnimatorToShowOnStart.SetTrigger("Show");
 
 			// The ad is scheduled after the window's show animation; it is dropped if the state was
 			// left by then.
-			MonoBehaviourSingleton<RealtimeDelayDelegator>.get.Plan(0.5833333f, TryToShowAd);
+			RealtimeDelayDelegator.get.Plan(0.5833333f, TryToShowAd);
 		}
 
 		private void TryToShowAd()
@@ -123,7 +123,7 @@ namespace GameUI.States
 			newScoreText.text = newScore.ToString();
 			bestScoreText.text = bestScore.ToString();
 			unlockedSpeciesText.text = Gameplay.SessionInfo.speciesUnlocked.ToString();
-			MonoBehaviourSingleton<StateMachine>.get.googleAnalitycs.LogEvent(new EventHitBuilder().SetEventCategory("Points")
+			StateMachine.get.googleAnalitycs.LogEvent(new EventHitBuilder().SetEventCategory("Points")
 				.SetEventAction("Animals")
 				.SetEventLabel("Killed")
 				.SetEventValue((long)newScore));
@@ -148,8 +148,8 @@ namespace GameUI.States
 		public override void FinishState()
 		{
 			windowGameObject.SetActive(false);
-			MonoBehaviourSingleton<Gameplay.Player.PlayerBehaviour>.get.cameraModifiers.StopDeathRotation(); 
-			MonoBehaviourSingleton<BlackBackgroundControllerBehaviour>.get.Hide();
+			Gameplay.Player.PlayerBehaviour.get.cameraModifiers.StopDeathRotation(); 
+			BlackBackgroundControllerBehaviour.get.Hide();
 		}
 
 		private void OnClickRestart()
@@ -160,8 +160,8 @@ namespace GameUI.States
 			// The session is cleared, but the restart reloads currentLocation, so Clear must keep
 			// that field.
 			Gameplay.SessionInfo.Clear();
-			MonoBehaviourSingleton<StateMachine>.get.ChangeStateTo("Gameplay", () => {
-				MonoBehaviourSingleton<Locations.LocationLoaderBehaviour>.get.LoadLocationAndInitialize(Gameplay.SessionInfo.currentLocation);
+			StateMachine.get.ChangeStateTo("Gameplay", () => {
+				Locations.LocationLoaderBehaviour.get.LoadLocationAndInitialize(Gameplay.SessionInfo.currentLocation);
 			});
 		}
 
@@ -171,14 +171,14 @@ namespace GameUI.States
 				return;
 
 			Gameplay.SessionInfo.Clear();
-			MonoBehaviourSingleton<StateMachine>.get.ChangeStateTo("Title Screen");
+			StateMachine.get.ChangeStateTo("Title Screen");
 		}
 
 		private void ShowSplash()
 		{
 			splashImage.enabled = true;
 			splashAnimator.SetTrigger("Bump");
-			MonoBehaviourSingleton<Audio.SoundsManagerBehaviour>.get.PlaySound(config);
+			Audio.SoundsManagerBehaviour.get.PlaySound(config);
 		}
 
 		private void HideSplash()

@@ -81,7 +81,7 @@ namespace GameUI.States
 
         public override void StartState()
         {
-            MonoBehaviourSingleton<TimeManagerBehaviour>.get.pause = false;
+            TimeManagerBehaviour.get.pause = false;
 
             angryAnimalSpawner.SetActive(SessionInfo.gameMode == SessionInfo.GameMode.SURVIVE);
             score.SetActive(SessionInfo.gameMode == SessionInfo.GameMode.SURVIVE);
@@ -141,10 +141,10 @@ namespace GameUI.States
             this.StopAllCoroutines();
             this.isPopupUp = false;
 
-            MonoBehaviourSingleton<TimeManagerBehaviour>.get.pause = true;
+            TimeManagerBehaviour.get.pause = true;
 
             HeyzapHelper.RemoveBanner();
-            if (MonoBehaviourSingleton<DuckHunterModel>.get.HasToShowGlobalBanner())
+            if (DuckHunterModel.get.HasToShowGlobalBanner())
             {
                 HeyzapHelper.ShowBanner();
             }

@@ -40,7 +40,7 @@ namespace GameUI.States
 
             // Real-time delays (0.25 s to the window, then 0.6625 s to the ad) keep running while
             // game time is paused.
-            MonoBehaviourSingleton<RealtimeDelayDelegator>.get.Plan(0.25f, ShowWindow);
+            RealtimeDelayDelegator.get.Plan(0.25f, ShowWindow);
         }
 
         private void OnClickLeaderborads()
@@ -52,7 +52,7 @@ namespace GameUI.States
         {
             if (active)
                 windowAnimatorToShowOnStart.SetTrigger("Show");
-            MonoBehaviourSingleton<RealtimeDelayDelegator>.get.Plan(0.6625f, ShowAd);
+            RealtimeDelayDelegator.get.Plan(0.6625f, ShowAd);
         }
 
         private void ShowAd()
@@ -61,7 +61,7 @@ namespace GameUI.States
             if (active)
                 HeyzapHelper.TryToShowAdOnState("title.screen");
 
-            if (MonoBehaviourSingleton<DuckHunterModel>.get.HasToShowGlobalBanner())
+            if (DuckHunterModel.get.HasToShowGlobalBanner())
             {
                 HeyzapHelper.ShowBanner();
             }

@@ -16,7 +16,7 @@ namespace Gameplay.Audio
 
         protected override void FixedUpdate()
         {
-            if(MonoBehaviourSingleton<GameUI.States.StateMachine>.get.CurrentStateIs<GameUI.States.GameplayStateBehaviour>())
+            if(GameUI.States.StateMachine.get.CurrentStateIs<GameUI.States.GameplayStateBehaviour>())
             {
                 base.FixedUpdate();
 

@@ -24,7 +24,7 @@ namespace Gameplay.Animals.Spawners
         {
             // Dead animals are cleared before the spawners are collected again and reset, so a
             // restart leaves no bodies from the previous round.
-            MonoBehaviourSingleton<DeadAnimalsControllerBehaviour>.get.DespawnAll();
+            DeadAnimalsControllerBehaviour.get.DespawnAll();
             // Read again on each restart, so spawners added or removed under this object are
             // picked up; stampede spawners that are children are included here too.
             allSpawners = GetComponentsInChildren<AnimalsSpawnerBehaviour>();
