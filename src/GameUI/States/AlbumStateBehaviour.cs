@@ -61,7 +61,7 @@ namespace GameUI.States
 				// Clearing first keeps a single listener even though SetPage calls EnableButton
 				// again each time the slot is refilled.
 				this.expandButton.onClick.RemoveAllListeners();
-				this.expandButton.onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClickExpandWindowButton));
+				this.expandButton.onClick.AddListener(this.OnClickExpandWindowButton);
 			}
 
 			public void OnClickExpandWindowButton()

@@ -126,7 +126,7 @@ namespace GameUI.States
 			StateMachine.get.googleAnalitycs.LogEvent(new EventHitBuilder().SetEventCategory("Points")
 				.SetEventAction("Animals")
 				.SetEventLabel("Killed")
-				.SetEventValue((long)newScore));
+				.SetEventValue(newScore));
 
 			SaveScoreToLeaderboards(newScore);
 		}

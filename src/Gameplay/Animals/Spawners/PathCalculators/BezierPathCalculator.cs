@@ -12,10 +12,10 @@ namespace Gameplay.Animals.Spawners.PathCalculators
 	{
 		public const int INTERNAL_PARTS = 10;
 
-		public const float INTERNAL_PARTS_FLOAT = (float)INTERNAL_PARTS;
+		public const float INTERNAL_PARTS_FLOAT = INTERNAL_PARTS;
 
 		public const float INTERNAL_PARTS_INVERTED =
-			1f / (float)INTERNAL_PARTS;
+			1f / INTERNAL_PARTS;
 
 		private float distanceSum = 0;
 

@@ -39,9 +39,9 @@ namespace Gameplay.Animals.Spawners.PathCalculators
             // Wraps distance into one wavelength and converts it to radians; e.g. length 4 and
             // distance 5 give π/2.
             distance = Mathf.Repeat(distance, sinusLength) / sinusLength *
-                ((float)System.Math.PI * 2f);
+                (Mathf.PI * 2f);
             float sinus = sinusMultiplier *
-                (float)Mathf.Sin(distance + randomOffset);
+                Mathf.Sin(distance + randomOffset);
             return calculatedPosition + Vector3.up * sinus;
         }
     }
