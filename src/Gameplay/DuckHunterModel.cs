@@ -90,9 +90,7 @@ namespace Gameplay
             int levelsDivider = safeModel.settings.GetInt(keyGlobalBannerRequirementLevelsDividerID());
             float probability = safeModel.settings.GetFloat(keyGlobalBannerRequirementProbabilityID());
 
-            bool hasToShow = RequirementsFulfilled(minSessions, minLevels, levelsDivider, probability);
-
-            return hasToShow;
+            return RequirementsFulfilled(minSessions, minLevels, levelsDivider, probability);
         }
 
         bool RequirementsFulfilled(int minSessions, int minLevels, int levelsDivider, float probability)

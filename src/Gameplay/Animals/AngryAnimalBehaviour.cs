@@ -67,7 +67,7 @@ namespace Gameplay.Animals
 						.get.angryAnimalsTimeMultiplierConfiguration.
 						ShallowCopyWithBaseParameters ();
 					// Priority 2 is passed to the time manager alongside the other multipliers.
-					timeScaleMultiplierInfo.priority = 2;
+					timeScaleMultiplierInfo.priority = TimeManagerBehaviour.PRIORITY_ANGRY_SLOW_MO;
 					TimeManagerBehaviour
 						.get.AddTimeScaleMultiplier (timeScaleMultiplierInfo);
 					slowModedAlready = true;
@@ -75,7 +75,7 @@ namespace Gameplay.Animals
 			} else {
 				if (timeScaleMultiplierInfo != null) {
 					float factor = timeScaleMultiplierInfo.currentReplacePower;
-					float min = 0.6f;
+					float min = VignettingControllerBehaviour.OPACITY_NORMAL;
 					// Maps factor 0..1 onto opacity 0.6..1.0, e.g. factor 0.5 gives 0.8.
 					float max = 1.0f - min;
 					VignettingControllerBehaviour
