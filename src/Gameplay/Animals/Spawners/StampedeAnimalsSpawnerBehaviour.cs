@@ -16,7 +16,7 @@ namespace Gameplay.Animals.Spawners
         {
             // Direction is picked once per enable with even odds, so every animal of one stampede
             // runs the same way.
-            leftToRight = (Random.value > 0.5f) ? false : true;
+            leftToRight = Random.value <= 0.5f;
         }
 
         protected override bool CanSpawn()
