@@ -148,7 +148,7 @@ namespace GameUI.States
 		private AnimalBehaviour[] Sort(AnimalBehaviour[] animals)
 		{
 			AnimalBehaviour[] result = new AnimalBehaviour[animals.Length];
-			int futherPosition = 0;
+			int firstPosition = 0;
 			int lastPosition = animals.Length-1;
 
 			for(int i = 0; i < animals.Length; i++) {
@@ -157,8 +157,8 @@ namespace GameUI.States
 					lastPosition--;
 				}
 				else {
-					result[futherPosition] = animals[i];
-					futherPosition++;
+					result[firstPosition] = animals[i];
+					firstPosition++;
 				}
 			}
 

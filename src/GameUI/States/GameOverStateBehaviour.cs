@@ -42,10 +42,10 @@ namespace GameUI.States
 		{
 			restartButton.onClick.AddListener(OnClickRestart);
 			quitToMenuButton.onClick.AddListener(OnClickQuitToMenu);
-			leaderboardsButton.onClick.AddListener(OnClickLeaderborads);
+			leaderboardsButton.onClick.AddListener(OnClickLeaderboards);
 		}
 
-		private void OnClickLeaderborads()
+		private void OnClickLeaderboards()
 		{
 			// Only these three location names have leaderboards. Any other location does nothing
 			// here.

@@ -31,7 +31,7 @@ namespace GameUI.States
             seeOtherGamesButton.onClick.AddListener(OnClickSeeOther);
             debugAdsButton.onClick.AddListener(OnClickDebugAds);
             viewAlbumButton.onClick.AddListener(OnClickViewAlbumButton);
-            leaderboardsButton.onClick.AddListener(OnClickLeaderborads);
+            leaderboardsButton.onClick.AddListener(OnClickLeaderboards);
         }
 
         public override void StartState()
@@ -43,7 +43,7 @@ namespace GameUI.States
             RealtimeDelayDelegator.get.Plan(0.25f, ShowWindow);
         }
 
-        private void OnClickLeaderborads()
+        private void OnClickLeaderboards()
         {
             Common.Managers.Manager.Get<Common.Managers.SocialPlatformManager>().social.ShowRankings();
         }

@@ -118,9 +118,9 @@ namespace Gameplay.Player {
 
 		public static ShotInfo Shoot(Vector3 playerPosition, Vector2 cameraPoint) {
 			Ray ray = GetRay(cameraPoint);
-			Collider hitColider = GetHitAnimalCollider(ray, playerPosition, cameraPoint);
-			if (hitColider != null) {
-				Gameplay.Animals.AnimalBehaviour animalBehaviour = hitColider.GetComponentInParent<Gameplay.Animals.AnimalBehaviour>();
+			Collider hitCollider = GetHitAnimalCollider(ray, playerPosition, cameraPoint);
+			if (hitCollider != null) {
+				Gameplay.Animals.AnimalBehaviour animalBehaviour = hitCollider.GetComponentInParent<Gameplay.Animals.AnimalBehaviour>();
 				// GotShot() may still refuse the hit, in which case the shot counts as a miss.
 				if (animalBehaviour != null && animalBehaviour.GotShot()) {
 					return new ShotInfo(true, animalBehaviour, animalBehaviour.transform.position);

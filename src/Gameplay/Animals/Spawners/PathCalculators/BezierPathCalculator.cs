@@ -146,26 +146,26 @@ namespace Gameplay.Animals.Spawners.PathCalculators
 					--currentPathPointIndex; // because of while loop
 					distance += pathPoints [currentPathPointIndex]
 						.curveToNextPointDistance;
-					int currenInternalPointIndex = 0;
+					int currentInternalPointIndex = 0;
 					while (distance > 0f) {
 						distance -= pathPoints [currentPathPointIndex]
 							.curveToNextPointInternalDistances[
-							currenInternalPointIndex];
-						++currenInternalPointIndex;
+							currentInternalPointIndex];
+						++currentInternalPointIndex;
 					}
-					--currenInternalPointIndex; // because of while loop
+					--currentInternalPointIndex; // because of while loop
 					distance += pathPoints [currentPathPointIndex]
 						.curveToNextPointInternalDistances
-						[currenInternalPointIndex];
+						[currentInternalPointIndex];
 					// converting distance to be used with BezierCurve.GetPointAtTime
 					float t = distance /
 						pathPoints[currentPathPointIndex]
 							.curveToNextPointInternalDistances
-							[currenInternalPointIndex];
+							[currentInternalPointIndex];
 					// converting the ordinal number of the sub division of
 					// the curve and counting .GetPointAtTime(x) = x scale
 					t /= INTERNAL_PARTS_FLOAT;
-					t += currenInternalPointIndex / INTERNAL_PARTS_FLOAT;
+					t += currentInternalPointIndex / INTERNAL_PARTS_FLOAT;
 					position = pathPoints [currentPathPointIndex]
 						.curveToNextPoint.GetPointAtTime (t);
 				}
