@@ -3,12 +3,12 @@ using UnityEngine;
 namespace Gameplay.Player
 {
     //definition of camera modifiers
+    /// <summary>
+    /// Base for a rotation that is blended over the camera's base rotation with weight power.
+    /// </summary>
     [System.Serializable]
     public abstract class CameraModifier
     {
-        /// <summary>
-        /// Base for a rotation that is blended over the camera's base rotation with weight power.
-        /// </summary>
         public bool alwaysEnabled = false;
         [Range(0, 1)]
         public float power = 0.5f;
